@@ -119,11 +119,6 @@ namespace TooManyShrines
         public virtual void SetDefaults()
         {
             SetPurchaseInteractionDefaults();
-            // The hologram copies cost after SetPurchaseInteractionDefaults, so subclasses
-            // overriding SetDefaults and setting cost later leave the hologram showing the base
-            // values.
-            costHologramContent.costType = purchaseInteraction.costType;
-            costHologramContent.displayValue = purchaseInteraction.cost;
 
             hologramProjector.displayDistance = 15f;
             hologramProjector.disableHologramRotation = false;
@@ -156,6 +151,13 @@ namespace TooManyShrines
             shrineCore?.SetActive(state);
         }
 
+        // What Unity's network weaver generates for the RPC: the stand-in game is the host, which
+        // runs it here too.
+        public void CallRpc_ToggleShrineCore(bool state)
+        {
+            Rpc_ToggleShrineCore(state);
+        }
+
         // Interactable methods.
         public void SetPurchaseInteractionDefaults (string displayNameToken="", string contextToken="", CostTypeIndex costType=CostTypeIndex.LunarCoin, int cost=1, bool automaticallyScaleCostWithDifficulty=true)
         {
@@ -165,6 +167,9 @@ namespace TooManyShrines
             purchaseInteraction.costType = costType;
             purchaseInteraction.cost = cost;
             purchaseInteraction.automaticallyScaleCostWithDifficulty = automaticallyScaleCostWithDifficulty;
+            // The hologram shows the cost set here, also when a subclass sets it after SetDefaults.
+            costHologramContent.costType = purchaseInteraction.costType;
+            costHologramContent.displayValue = purchaseInteraction.cost;
         }
 
         // Visual methods.
