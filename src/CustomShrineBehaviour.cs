@@ -88,6 +88,7 @@ namespace TooManyShrines
                 {
                     purchaseInteraction.SetAvailable(true);
                     shrineCore?.SetActive(true);
+                    CallRpc_ToggleShrineCore(true);
 
                     waitingForRefresh = false;
                 }

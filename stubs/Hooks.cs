@@ -1,6 +1,8 @@
 // Stand-in for the generated On.* hooks: adding a hook wraps the method, the last added outermost,
-// and calling the method runs the chain, the method's own body innermost. Not the generated code.
+// and calling the method runs the chain, the method's own body innermost; the fog's hooks can be
+// removed. Not the generated code.
 using System;
+using System.Collections.Generic;
 using UnityEngine.Rendering.PostProcessing;
 
 namespace On
@@ -10,12 +12,16 @@ namespace On
         public delegate void orig_Render(global::RampFogRenderer self, PostProcessRenderContext context);
         public delegate void hook_Render(orig_Render orig, global::RampFogRenderer self, PostProcessRenderContext context);
 
-        internal static orig_Render render = (self, context) => self.OwnRender(context);
+        static readonly List<hook_Render> hooks = new List<hook_Render>();
+
+        internal static void render(global::RampFogRenderer self, PostProcessRenderContext context) => Chain(0)(self, context);
+
+        static orig_Render Chain(int i) => i == hooks.Count ? (self, context) => self.OwnRender(context) : (orig_Render)((self, context) => hooks[i](Chain(i + 1), self, context));
 
         public static event hook_Render Render
         {
-            add { var inner = render; render = (self, context) => value(inner, self, context); }
-            remove => throw new NotSupportedException();
+            add => hooks.Insert(0, value);
+            remove => hooks.Remove(value);
         }
     }
 }

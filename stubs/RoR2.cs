@@ -35,9 +35,10 @@ namespace RoR2
             stageRng = new Xoroshiro128Plus(~seed)
         };
 
-        /// <summary>A new scene, without the last one's objects, populated.</summary>
+        /// <summary>A new scene, without the last one's objects (each component's OnDestroy runs), populated.</summary>
         public static void LoadScene(bool countsAsStage)
         {
+            foreach (var component in GameObject.scene.SelectMany(g => g.components).ToList()) component.Call("OnDestroy");
             GameObject.scene.Clear();
             new GameObject("SceneInfo").AddComponent<SceneInfo>().countsAsStage = countsAsStage;
             var director = new GameObject("Director");

@@ -26,10 +26,15 @@ namespace TooManyShrines.Shrine
 
             try
             {
-                // Every shrine instance adds its own hook, so each active shrine replaces fog
-                // rendering.
+                // Every shrine instance adds its own hook, removed when it is destroyed; a shrine whose
+                // buff is active replaces fog rendering.
                 On.RampFogRenderer.Render += RampFogRenderer_Render;
             } catch { }
+        }
+
+        public void OnDestroy()
+        {
+            On.RampFogRenderer.Render -= RampFogRenderer_Render;
         }
 
         public override void SetDefaults()
@@ -95,11 +100,12 @@ namespace TooManyShrines.Shrine
         }
 
         /// <summary>
-        /// Replaces the original render entirely; orig is never called, so the pass is rebuilt here
-        /// with the same properties.
+        /// While this shrine's buff lasts, replaces the original render entirely, rebuilding the pass
+        /// with the same properties; otherwise hands on to orig, so other shrines' hooks still run.
         /// </summary>
         public void RampFogRenderer_Render(On.RampFogRenderer.orig_Render orig, RampFogRenderer self, PostProcessRenderContext context)
         {
+            if (!buffActive) { orig(self, context); return; }
             OverrideFog(self);
 
             var sheet = context.propertySheets.Get(Shader.Find("Hidden/PostProcess/RampFog"));
