@@ -74,8 +74,8 @@ namespace TooManyShrines
         #region Custom Asset Setup
         public void BuildShrinePrefabs()
         {
-            BuildShrinePrefab<global::TooManyShrines.Shrine.ShrineOfRedemptionBehaviour>(ref shrineOfRedemption, "ShrineOfRedemption");
-            BuildShrinePrefab<global::TooManyShrines.Shrine.ShrineOfKamiBehaviour>(ref shrineOfKami, "ShrineOfKami");
+            BuildShrinePrefab<Shrine.ShrineOfRedemptionBehaviour>(ref shrineOfRedemption, "ShrineOfRedemption");
+            BuildShrinePrefab<Shrine.ShrineOfKamiBehaviour>(ref shrineOfKami, "ShrineOfKami");
         }
 
         public void BuildShrinePrefab<ShrineBehaviour>(ref GameObject prefab, string bundlePrefabName) where ShrineBehaviour : CustomShrineBehaviour

@@ -34,7 +34,7 @@ namespace TooManyShrines.Shrine
                 body.healthComponent.TakeDamage(new DamageInfo
                 {
                     attacker = interactor.gameObject,
-                    damage = body.healthComponent.fullHealth * (float)UnityEngine.Mathf.Clamp((float)r.NextDouble(), minDamageFraction, maxDamageFraction)
+                    damage = body.healthComponent.fullHealth * UnityEngine.Mathf.Clamp((float)r.NextDouble(), minDamageFraction, maxDamageFraction)
                 });
             }
             // One 30% roll per purchase decides whether the buyer is also hurt.
