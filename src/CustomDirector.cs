@@ -107,7 +107,7 @@ namespace TooManyShrines
         {
             // Needs the shrine, the source model and a Renderer on that model; otherwise materials
             // stay as shipped in the bundle.
-            if (!(!!shrine && !!modelToCopyMatsFrom && !!modelToCopyMatsFrom.GetComponent<Renderer>()))
+            if (!(shrine && modelToCopyMatsFrom && modelToCopyMatsFrom.GetComponent<Renderer>()))
             {
                 Debug.LogWarningFormat("Failed to update materials for shrine {0}.", shrine?.name);
                 return;

@@ -26,7 +26,7 @@ namespace TooManyShrines
                 foreach (OutlineHighlight.HighlightInfo hlInfo in highlightList.Where(hlInfo =>
                 {
                     // Only renderers under a custom shrine get extra submesh outlines.
-                    if (!!hlInfo.renderer.gameObject.GetComponentInParent<CustomShrineBehaviour>()) return true;
+                    if (hlInfo.renderer.gameObject.GetComponentInParent<CustomShrineBehaviour>()) return true;
                     else return false;
                 }))
                 {

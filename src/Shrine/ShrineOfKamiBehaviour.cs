@@ -90,7 +90,7 @@ namespace TooManyShrines.Shrine
         public void OverrideFog(RampFogRenderer renderer)
         {
             // Does nothing unless the buff is active and this shrine still exists.
-            if (!(renderer != null && !(renderer.settings == null) && buffActive) || !this) return;
+            if (!(renderer != null && renderer.settings != null && buffActive) || !this) return;
             // Alpha rises 20, 50, 255 from start to end, so near fog stays faint and distant fog
             // is solid.
             renderer.settings.fogColorStart.value = new Color32(fogColor.r, fogColor.g, fogColor.b, 20);

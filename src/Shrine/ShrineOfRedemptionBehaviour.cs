@@ -38,9 +38,7 @@ namespace TooManyShrines.Shrine
                 });
             }
             // One 30% roll per purchase decides whether the buyer is also hurt.
-            bool selfDamaged = r.NextDouble() < selfDamageChance;
-
-            if (selfDamaged)
+            if (r.NextDouble() < selfDamageChance)
             {
                 CharacterBody body = interactor.gameObject.GetComponent<CharacterBody>();
                 // Self damage is half of max health and has no attacker set.
