@@ -113,7 +113,7 @@ namespace TooManyShrines
                 return;
             }
 
-            Renderer r = modelToCopyMatsFrom.GetComponent<Renderer>();
+            Renderer sourceRenderer = modelToCopyMatsFrom.GetComponent<Renderer>();
 
             foreach (Renderer renderer in shrine.GetComponentsInChildren<Renderer>())
             {
@@ -126,8 +126,8 @@ namespace TooManyShrines
                     Texture tex = renderer.material.GetTexture("_MainTex");
                     Color color = renderer.material.GetColor("_Color");
 
-                    renderer.material = new Material(r.material.shader);
-                    renderer.material.CopyPropertiesFromMaterial(r.material);
+                    renderer.material = new Material(sourceRenderer.material.shader);
+                    renderer.material.CopyPropertiesFromMaterial(sourceRenderer.material);
 
                     renderer.material.SetTexture("_MainTex", tex);
                     renderer.material.SetColor("_Color", color);
